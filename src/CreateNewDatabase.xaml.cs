@@ -7,8 +7,12 @@ namespace Easy_Database {
     /// Interaction logic for CreateNewDatabase.xaml
     /// </summary>
     public partial class CreateNewDatabase : Window {
-        public CreateNewDatabase() {
+
+        MainWindow MainWindowRef;
+
+        public CreateNewDatabase(MainWindow mainWindow) {
             InitializeComponent();
+            MainWindowRef = mainWindow;
         }
 
         private void btn_CreateFile_Click(object sender, RoutedEventArgs e) {
@@ -21,9 +25,9 @@ namespace Easy_Database {
                 if (!File.Exists(databaseName)) {
                     File.Copy("Model.sdf", databaseName);
                     MessageBox.Show("Created new compact database file: " + databaseName);
-                    // The new file becomes the active connection, but the main window's table list
-                    // is not reloaded here.
+                    // The new file becomes the active connection, and the main window shows it.
                     DatabaseHandler.CreateConnection(databaseName, "");
+                    MainWindowRef.LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
                     Close();
                 }
                 else {

@@ -44,9 +44,8 @@ namespace Easy_Database {
         }
 
         public static void CreateConnection(string filename, string password) {
-            // The file name is appended after |DataDirectory|, so a full path from the file dialog
-            // ends up joined to that prefix.
-            SqlCeConnection newConnection = new SqlCeConnection("Data Source=|DataDirectory|\\" + filename + ";Password=" + password);
+            // The file name is used as it is given: a full path, or a name in the current directory.
+            SqlCeConnection newConnection = new SqlCeConnection("Data Source=" + filename + ";Password=" + password);
 
             // The connection is left closed between calls; SQLGetInfo and RunQuery open and close
             // it each time.

@@ -23,8 +23,7 @@ namespace Easy_Database {
         public MainWindow() {
             InitializeComponent();
 
-            // On startup the window connects to Test1.sdf beside the executable; the connection
-            // string prefixes |DataDirectory|, so the full path is appended after it.
+            // On startup the window connects to Test1.sdf beside the executable, by its full path.
             string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\Test1.sdf";
             Console.WriteLine(path);
             DatabaseHandler.CreateConnection(path, "");
@@ -33,7 +32,7 @@ namespace Easy_Database {
 
         //CREATE NEW DATABASE
         private void Menu_CreateNewDatabase(object sender, RoutedEventArgs e) {
-            CreateNewDatabase createNewDatabase = new CreateNewDatabase();
+            CreateNewDatabase createNewDatabase = new CreateNewDatabase(this);
             createNewDatabase.Show();
         }
 
