@@ -8,13 +8,14 @@ using Microsoft.Data.Sqlite;
 namespace System.Data.SqlServerCe {
     public class SqlCeConnection : SqliteConnection {
         /// <summary>
-        /// "Data Source=file;Password=..."; like SQL Server Compact, a missing file is not created.
+        /// "Data Source=file;Password=..."; like SQL Server Compact, a missing file is not created,
+        /// and Close lets go of the file.
         /// </summary>
-        public SqlCeConnection(string connectionString) : base(connectionString + ";Mode=ReadWrite") {
+        public SqlCeConnection(string connectionString) : base(connectionString + ";Mode=ReadWrite;Pooling=False") {
         }
 
         /// <summary>
-        /// The database file's path, as the connection string gives it.
+        /// The database file's path: the window shows it as its title.
         /// </summary>
         public override string Database {
             get { return DataSource; }
@@ -32,6 +33,7 @@ namespace System.Data.SqlServerCe {
     public class SqlCeCommand : SqliteCommand {
         private const string BracketName = @"\[(?:[^\]]|\]\])*\]";
         private static readonly Regex Identity = new Regex(@"^(Create Table (" + BracketName + @"|\w+) \(ID) int identity\((\d+), *1\) PRIMARY KEY", RegexOptions.IgnoreCase);
+        private static readonly Regex QuotedName = new Regex("\"(?:[^\"]|\"\")*\"|" + BracketName);
         private const string TableList = "(SELECT name AS TABLE_NAME FROM sqlite_master WHERE type = 'table' AND name NOT GLOB 'sqlite_*')";
 
         public SqlCeCommand(string commandText, SqlCeConnection connection) : base(commandText, connection) {
@@ -49,8 +51,9 @@ namespace System.Data.SqlServerCe {
                     Parameters.AddWithValue("@IdentityTable", Unbracket(identity.Groups[2].Value));
                     Parameters.AddWithValue("@IdentitySeed", long.Parse(identity.Groups[3].Value));
                 }
-                // A "name" (as the command builder writes them) is left as it is.
-                text = Regex.Replace(text, "\"(?:[^\"]|\"\")*\"|" + BracketName, name => name.Value.StartsWith("[") ? "\"" + Unbracket(name.Value).Replace("\"", "\"\"") + "\"" : name.Value);
+                // A [name] becomes a "name"; a "name" (as the command builder writes them) stays.
+                text = QuotedName.Replace(text, name => name.Value.StartsWith("[")
+                    ? "\"" + Unbracket(name.Value).Replace("\"", "\"\"") + "\"" : name.Value);
                 base.CommandText = text.Replace("INFORMATION_SCHEMA.TABLES", TableList);
             }
         }
