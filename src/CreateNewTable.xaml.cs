@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -15,11 +16,16 @@ namespace Easy_Database {
         }
 
         private void btn_CreateNewTable_Click(object sender, RoutedEventArgs e) {
-            // Column names come from a comma separated list; a failing query throws here and the
+            // Column names come from a comma separated list; a failing query is shown and the
             // window stays open.
-            DatabaseHandler.RunQuery(Query.CreateNewTable_WithColumns(txt_TableName.Text, txt_ColumnNames.Text));
-            MainWindowRef.LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
-            Close();
+            try {
+                DatabaseHandler.RunQuery(Query.CreateNewTable_WithColumns(txt_TableName.Text, txt_ColumnNames.Text));
+                MainWindowRef.LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
+                Close();
+            }
+            catch (Exception error) {
+                MessageBox.Show("Error: " + error.Message);
+            }
         }
 
     }

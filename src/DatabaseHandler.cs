@@ -65,6 +65,12 @@ namespace Easy_Database {
             cb.GetInsertCommand();
             cb.GetUpdateCommand();
 
+            // A row the grid adds takes the ID that the database gave it, so that it can be changed
+            // or deleted before the table is loaded again.
+            SqlDataAdapter.RowUpdated += (sender, e) => {
+                if (e.StatementType == StatementType.Insert && e.Row.Table.Columns.Contains("ID") && e.Row.IsNull("ID"))
+                    e.Row["ID"] = new SqlCeCommand("SELECT @@IDENTITY", Conn).ExecuteScalar();
+            };
 
             // A fresh data set each time, so Tables[0] is always the table just selected.
             MyDataSet = new DataSet();
@@ -160,19 +166,21 @@ namespace Easy_Database {
         }
 
         /// <summary>
-        /// An exception from the query leaves the connection open, and the next Open call then
-        /// fails.
+        /// An exception from the query reaches the caller; the connection is closed either way.
         /// </summary>
         public static void RunQuery(string query) {
-            // Open a connection
-            Conn.Open();
+            try {
+                // Open a connection
+                Conn.Open();
 
-            // Create a command
-            SqlCeCommand command = new SqlCeCommand(query, Conn);
+                // Create a command
+                SqlCeCommand command = new SqlCeCommand(query, Conn);
 
-            command.ExecuteNonQuery();
-
-            Conn.Close();
+                command.ExecuteNonQuery();
+            }
+            finally {
+                Conn.Close();
+            }
         }
 
 

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,11 +17,16 @@ namespace Easy_Database {
 
         private void btn_DropTable_Click(object sender, RoutedEventArgs e) {
             // The name goes through QuoteName, so brackets in it cannot end the identifier.
-            DatabaseHandler.RunQuery(Query.DropTable(txt_TableName.Text));
-            // The table list is rebuilt from the connection after the drop; the file name argument
-            // only sets the title.
-            MainWindowRef.LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
-            Close();
+            try {
+                DatabaseHandler.RunQuery(Query.DropTable(txt_TableName.Text));
+                // The table list is rebuilt from the connection after the drop; the file name argument
+                // only sets the title.
+                MainWindowRef.LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
+                Close();
+            }
+            catch (Exception error) {
+                MessageBox.Show("Error: " + error.Message);
+            }
         }
     }
 }

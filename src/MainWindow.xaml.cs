@@ -55,8 +55,13 @@ namespace Easy_Database {
 
         //CREATE EXAMPLE TABLE
         private void Menu_CreateExampleTable(object sender, RoutedEventArgs e) {
-            DatabaseHandler.RunQuery(Query.CreateExampleTable());
-            LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
+            try {
+                DatabaseHandler.RunQuery(Query.CreateExampleTable());
+                LoadDatabaseFile(DatabaseHandler.GetDatabaseFileName());
+            }
+            catch (Exception error) {
+                MessageBox.Show("Error: " + error.Message);
+            }
         }
 
         //DROP TABLE
@@ -97,10 +102,15 @@ namespace Easy_Database {
 
         /// <summary>
         /// ItemsSource is null until a table has been picked; UpdateDatabase then does nothing only
-        /// if no table was ever loaded.
+        /// if no table was ever loaded. A change the database refuses is shown, and tried again at the next save.
         /// </summary>
         private void SaveChanges() {
-            DatabaseHandler.UpdateDatabase((DataView)dataGrid1.ItemsSource);
+            try {
+                DatabaseHandler.UpdateDatabase((DataView)dataGrid1.ItemsSource);
+            }
+            catch (Exception error) {
+                MessageBox.Show("Error: " + error.Message);
+            }
         }
 
         private void LoadDatabase() {
@@ -116,8 +126,13 @@ namespace Easy_Database {
             string[][] results = DatabaseHandler.SQLGetInfo(Query.TableNameList());
             list_Tables.Items.Clear();
 
+            // SQLGetInfo returns null when the query fails: the list is then left empty.
+            if (results == null) {
+                MessageBox.Show("Error: Could not read the tables of " + databaseFullPathName);
+                results = new string[0][];
+            }
+
             FreezeTableList = true;
-            // SQLGetInfo returns null when the query fails, which would make this loop throw.
             for (int i = 0; i < results.Length; i++) {
                 list_Tables.Items.Add(results[i][0]);
             }

@@ -92,8 +92,12 @@ namespace EasyDatabase.Tests {
             row["Email"] = "Bob@example.com";
             row.EndEdit();
             Assert.True(DatabaseHandler.UpdateDatabase(view));
+            // A saved new row takes its ID, so it can be changed before the table is chosen again.
+            row["Email"] = "bob@example.org";
+            row.EndEdit();
+            DatabaseHandler.UpdateDatabase(view);
 
-            Assert.Equal(new[] { new[] { "1000", "Ann", "Ann@example.com" }, new[] { "1001", "Bob", "Bob@example.com" } },
+            Assert.Equal(new[] { new[] { "1000", "Ann", "Ann@example.com" }, new[] { "1001", "Bob", "bob@example.org" } },
                 DatabaseHandler.SQLGetInfo(Query.SelectTable("People]")));
 
             DatabaseHandler.GetTargetTable_FromConnectedDatabase_StoreAsDataSet("People]");

@@ -27,8 +27,8 @@ namespace System.Data.SqlServerCe {
     }
 
     /// <summary>
-    /// Translates the T-SQL forms that SQLite lacks: [names] with ]] inside, INFORMATION_SCHEMA.TABLES
-    /// and an ID int identity(seed, 1) primary key.
+    /// Translates the T-SQL forms that SQLite lacks: [names] with ]] inside, INFORMATION_SCHEMA.TABLES,
+    /// @@IDENTITY and an ID int identity(seed, 1) primary key.
     /// </summary>
     public class SqlCeCommand : SqliteCommand {
         private const string BracketName = @"\[(?:[^\]]|\]\])*\]";
@@ -54,7 +54,7 @@ namespace System.Data.SqlServerCe {
                 // A [name] becomes a "name"; a "name" (as the command builder writes them) stays.
                 text = QuotedName.Replace(text, name => name.Value.StartsWith("[")
                     ? "\"" + Unbracket(name.Value).Replace("\"", "\"\"") + "\"" : name.Value);
-                base.CommandText = text.Replace("INFORMATION_SCHEMA.TABLES", TableList);
+                base.CommandText = text.Replace("INFORMATION_SCHEMA.TABLES", TableList).Replace("@@IDENTITY", "last_insert_rowid()");
             }
         }
 
@@ -100,6 +100,7 @@ namespace System.Data.SqlServerCe {
 
     public class SqlCeDataAdapter : DbDataAdapter {
         public event EventHandler<RowUpdatingEventArgs> RowUpdating;
+        public event EventHandler<RowUpdatedEventArgs> RowUpdated;
 
         public SqlCeDataAdapter(SqlCeCommand selectCommand) {
             SelectCommand = selectCommand;
@@ -107,6 +108,10 @@ namespace System.Data.SqlServerCe {
 
         protected override void OnRowUpdating(RowUpdatingEventArgs value) {
             RowUpdating?.Invoke(this, value);
+        }
+
+        protected override void OnRowUpdated(RowUpdatedEventArgs value) {
+            RowUpdated?.Invoke(this, value);
         }
     }
 
