@@ -102,7 +102,8 @@ namespace Easy_Database {
 
         /// <summary>
         /// ItemsSource is null until a table has been picked; UpdateDatabase then does nothing only
-        /// if no table was ever loaded. A change the database refuses is shown, and tried again at the next save.
+        /// if no table was ever loaded. A change the database refuses is shown, and tried again at
+        /// the next save.
         /// </summary>
         private void SaveChanges() {
             try {
