@@ -18,7 +18,7 @@ namespace Easy_Database {
     class DatabaseHandler {
 
         private static SqlCeConnection Conn;
-        private static SqlCeDataAdapter SqlDataAdapter = null;
+        private static SqlCeDataAdapter Adapter = null;
         private static DataSet MyDataSet = null;
 
 
@@ -56,25 +56,25 @@ namespace Easy_Database {
 
         public static void GetTargetTable_FromConnectedDatabase_StoreAsDataSet(string tableName) {
             SqlCeCommand cmd = new SqlCeCommand(Query.SelectTable(tableName), Conn);
-            SqlDataAdapter = new SqlCeDataAdapter(cmd);
-            SqlDataAdapter.SelectCommand = cmd;
+            Adapter = new SqlCeDataAdapter(cmd);
+            Adapter.SelectCommand = cmd;
 
             // The builder writes INSERT and UPDATE commands from the SELECT; this needs a primary
             // key, which every table created here has as ID.
-            SqlCeCommandBuilder cb = new SqlCeCommandBuilder(SqlDataAdapter);
+            SqlCeCommandBuilder cb = new SqlCeCommandBuilder(Adapter);
             cb.GetInsertCommand();
             cb.GetUpdateCommand();
 
             // A row the grid adds takes the ID that the database gave it, so that it can be changed
             // or deleted before the table is loaded again.
-            SqlDataAdapter.RowUpdated += (sender, e) => {
+            Adapter.RowUpdated += (sender, e) => {
                 if (e.StatementType == StatementType.Insert && e.Row.Table.Columns.Contains("ID") && e.Row.IsNull("ID"))
                     e.Row["ID"] = new SqlCeCommand("SELECT @@IDENTITY", Conn).ExecuteScalar();
             };
 
             // A fresh data set each time, so Tables[0] is always the table just selected.
             MyDataSet = new DataSet();
-            SqlDataAdapter.Fill(MyDataSet);
+            Adapter.Fill(MyDataSet);
         }
 
         public static DataSet GetTable_DataSet() {
@@ -105,7 +105,7 @@ namespace Easy_Database {
         /// </summary>
         public static bool UpdateDatabase(DataTable newTable) {
             if (MyDataSet != null) {
-                SqlDataAdapter.Update(newTable);
+                Adapter.Update(newTable);
                 Console.WriteLine("Updated Database (DataTable)");
                 return true;
             }
@@ -115,7 +115,7 @@ namespace Easy_Database {
 
         public static bool UpdateDatabase(DataView newTable) {
             if (MyDataSet != null) {
-                SqlDataAdapter.Update(newTable.Table);
+                Adapter.Update(newTable.Table);
                 Console.WriteLine("Updated Database (DataView)");
                 return true;
             }

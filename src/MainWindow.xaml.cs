@@ -107,7 +107,7 @@ namespace Easy_Database {
         /// </summary>
         private void SaveChanges() {
             try {
-                DatabaseHandler.UpdateDatabase((DataView)dataGrid1.ItemsSource);
+                DatabaseHandler.UpdateDatabase((DataView)dataGrid.ItemsSource);
             }
             catch (Exception error) {
                 MessageBox.Show("Error: " + error.Message);
@@ -151,7 +151,7 @@ namespace Easy_Database {
                 string selectedName = list_Tables.SelectedItem.ToString();
                 DatabaseHandler.GetTargetTable_FromConnectedDatabase_StoreAsDataSet(selectedName);
                 DatabaseHandler.AddRowTo_DataView(DatabaseHandler.GetTable_DataView());
-                dataGrid1.ItemsSource = DatabaseHandler.GetTable_DataView();
+                dataGrid.ItemsSource = DatabaseHandler.GetTable_DataView();
             }
             catch (Exception error) {
                 Console.WriteLine("Error on Table List Selection Change !!! " + error.Message);
