@@ -66,9 +66,9 @@ namespace Easy_Database {
             cb.GetUpdateCommand();
 
             // A row the grid adds takes the ID that the database gave it, so that it can be changed
-            // or deleted before the table is loaded again.
+            // or deleted before the table is loaded again; a refused insert gets none.
             Adapter.RowUpdated += (sender, e) => {
-                if (e.StatementType == StatementType.Insert && e.Row.Table.Columns.Contains("ID") && e.Row.IsNull("ID"))
+                if (e.StatementType == StatementType.Insert && e.Errors == null && e.Row.Table.Columns.Contains("ID") && e.Row.IsNull("ID"))
                     e.Row["ID"] = new SqlCeCommand("SELECT @@IDENTITY", Conn).ExecuteScalar();
             };
 

@@ -112,6 +112,21 @@ namespace EasyDatabase.Tests {
         }
 
         [Fact]
+        public void SaveChanges_LeavesARefusedNewRowWithoutAnID() {
+            ConnectNewDatabase();
+            DatabaseHandler.RunQuery("Create Table Strict (ID int identity(1000, 1) PRIMARY KEY, Name nvarchar(20) NOT NULL)");
+            DatabaseHandler.GetTargetTable_FromConnectedDatabase_StoreAsDataSet("Strict");
+            DataTable table = DatabaseHandler.GetTable_DataTable();
+            table.Rows.Add(null, "Ann");
+            DataRow refused = table.Rows.Add();
+
+            Assert.ThrowsAny<Exception>(() => DatabaseHandler.UpdateDatabase(table));
+
+            Assert.Equal(1000, Convert.ToInt32(table.Rows[0]["ID"]));
+            Assert.True(refused.IsNull("ID"));
+        }
+
+        [Fact]
         public void SQLGetInfo_GivesNullOnAFailingQuery() {
             ConnectNewDatabase();
 
